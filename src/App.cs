@@ -1,0 +1,9 @@
+namespace SupportTool {
+    using System.Windows;
+
+    /// <summary>
+    /// App
+    /// </summary>
+    public partial class App : Application {
+    }
+}
