@@ -45,12 +45,15 @@ namespace SupportTool {
                 // Settings
                 String roamingPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "DYMOConnect");
                 // With no archive path given, the settings folder's contents sit at the zip root.
-                zip.AddDirectory(roamingPath);
+                if (Directory.Exists(roamingPath))
+                {
+                    zip.AddDirectory(roamingPath);
+                }
 
                 // Printer settings
                 var localPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DYMO");
                 int i = 0;
-                foreach (String dirName in Directory.EnumerateDirectories(localPath, "DYMO.Windows.DCDesktop*"))
+                foreach (String dirName in Directory.Exists(localPath) ? Directory.EnumerateDirectories(localPath, "DYMO.Windows.DCDesktop*") : Array.Empty<String>())
                 {
                     // Each matching folder goes under its own Settings0, Settings1, … entry,
                     // numbered in enumeration order, so folders with the same contents layout
